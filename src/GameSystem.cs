@@ -240,7 +240,7 @@ public class GameSystem : MonoBehaviour
 
     public EvsaVan.User LoadDefaultUser()
     {
-        return null;
+        return properties.defaultUser.user;
     }
 
     public EvsaVan.User LoadCachedUser()
@@ -250,7 +250,10 @@ public class GameSystem : MonoBehaviour
 
     public EvsaVan.User CreateUserFromDevice()
     {
-        return null;
+        // an anonymous user known by this device's guid
+        var deviceUser = new EvsaVan.User();
+        deviceUser.guid = device.guid;
+        return deviceUser;
     }
 
     public bool AuthenticateUser(EvsaVan.User _user)

@@ -70,7 +70,7 @@ public class UIExperienceList : MonoBehaviour
 
         // Falls back to the default image in Resources when the bundle supplies none.
         if (exp.image == null)
-            exp.image = Resources.Load<Texture2D>("EvsaVan/UI/defaultExperinceImage.jpg");
+            exp.image = Resources.Load<Texture2D>("EvsaVan/UI/defaultExperinceImage");
     }
 
 }

@@ -10,7 +10,7 @@ namespace EvsaVan
     {
         // internal reference to game game system
         private GameSystem gameSystem;
-        public List<Analytic> analyticEvents;
+        public List<Analytic> analyticEvents = new List<Analytic>();
 
         public AnalyticsSystem(GameSystem _gameSystem)
         {
