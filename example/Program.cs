@@ -52,7 +52,7 @@ public static class Program
             case "see":
             case "lose":
                 if (!TrackerManager.Instance.See(rest, words[0] == "see"))
-                    Console.WriteLine("no target " + rest + " while the tracker runs");
+                    Console.WriteLine("the camera finds no target " + rest + " (none by that name, or the tracker is stopped)");
                 break;
             case "touch" when (numbers.Length == 4 || numbers.Length == 8) && !numbers.Any(float.IsNaN):
                 Engine.Touch(Enumerable.Range(0, numbers.Length / 4).Select(i => new Touch
