@@ -61,8 +61,8 @@ public static class Scenes
         Button(controls, "PauseCamera", () => control.VuforiaPause(true));
         Button(controls, "ResumeCamera", () => control.VuforiaPause(false));
         Button(controls, "HideUI", () => control.HideTrackingUI(true));
-        Button(controls, "TrackingOn", () => control.ToggleVuforiaTracking(true));
-        Button(controls, "TrackingOff", () => control.ToggleVuforiaTracking(false));
+        Button(controls, "TrackingOn", () => control.ToggleVuforiaTracking(false));
+        Button(controls, "TrackingOff", () => control.ToggleVuforiaTracking(true));
 
         new GameObject("CaptureAndSave").AddComponent<CaptureAndSave>();
 

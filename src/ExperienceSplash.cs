@@ -39,6 +39,12 @@ public class ExperienceSplash : MonoBehaviour
             imageTracker.Start();
         }
     }
+
+    public void OnDestroy()
+    {
+        // The callback outlives this scene, so it is removed with the splash.
+        VuforiaARController.Instance.UnregisterVuforiaStartedCallback( StopTracker );
+    }
     // Update is called once per frame
     void Update ()
     {

@@ -32,6 +32,7 @@ public class GameSystem : MonoBehaviour
         if (instance != this && instance != null)
         {
             Destroy(gameObject);
+            return;
         }
         else
         {
@@ -43,8 +44,8 @@ public class GameSystem : MonoBehaviour
         }
 
 
-        // A deep link only stores the requested code; InitBundles acts on it after the bundle list
-        // is fetched.
+        // A deep link at launch only stores the requested code, and InitBundles acts on it after
+        // the bundle list is fetched; a later one loads its bundle at once.
         DeepLinkManager.Instance.LinkActivated += LoadDeeplink;
     }
 
@@ -80,6 +81,10 @@ public class GameSystem : MonoBehaviour
             // The code is lowercased so later matching ignores case; any exception, such as a
             // missing code, leaves requestedCode as it was.
             requestedCode = linkActivation.QueryString["code"].ToLower();
+            if (bundles.Count > 0)
+            {
+                LoadBundle(requestedCode);
+            }
         }
 
         catch (System.Exception)
@@ -206,6 +211,12 @@ public class GameSystem : MonoBehaviour
                     StartCoroutine(LoadBundleFile(bundleFile, code));
                 }
 
+            }
+
+            // no bundle has this code: say so and hide the overlay
+            if (activeBundle == null)
+            {
+                StartCoroutine(DelayHide(code));
             }
         }
     }

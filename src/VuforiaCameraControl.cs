@@ -31,11 +31,11 @@ public class VuforiaCameraControl : MonoBehaviour
         Tracker tracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
         if (pause)
         {
-            tracker.Start();
+            tracker.Stop();
         }
         else
         {
-            tracker.Stop();
+            tracker.Start();
         }
     }
 

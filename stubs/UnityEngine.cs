@@ -201,8 +201,8 @@ namespace UnityEngine
 
         static void MarkDestroyed(GameObject g)
         {
-            g.destroyed = true;
             all.Remove(g);
+            g.destroyed = true;
             foreach (var child in g.transform.children)
                 MarkDestroyed(child.gameObject);
         }

@@ -96,6 +96,21 @@ public class JobTests : IDisposable
         Engine.Run(1.5f);
         Assert.Equal(0, overlay.alpha);
         Assert.False(overlay.blocksRaycasts);
+
+        // without the bundle list the app starts with none
+        var list = Path.Combine(AppContext.BaseDirectory, "Resources", "EvsaVan", "bundlelist.json");
+        File.Move(list, list + ".off");
+        try
+        {
+            Fresh();
+            Start();
+            Assert.Empty(GameSystem.instance.bundles);
+            Assert.Equal(0, Get<CanvasGroup>("[Loading]").alpha);
+        }
+        finally
+        {
+            File.Move(list + ".off", list);
+        }
     }
 
     [Fact]
@@ -140,7 +155,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void ADeepLinkWithACodeOpensThatBundleAtStart()
+    public void ADeepLinkWithACodeOpensThatBundle()
     {
         Start("evsavan://open?code=DINO");
         Assert.Equal("dino", GameSystem.instance.activeBundle.code);
@@ -150,6 +165,21 @@ public class JobTests : IDisposable
         Start("evsavan://open");
         Assert.NotNull(GameObject.Find("Bundles"));
         Assert.Null(GameObject.Find("ARCamera"));
+
+        Fresh();
+        Start("evsavan://open?code=nope");
+        Assert.Equal("Cannot Find nope", Get<Text>("Message").text);
+        Assert.False(Get<LoadingOverlay>("[Loading]").isShown);
+
+        // while the app runs, after the list's scene has loaded again
+        Fresh();
+        OpenDino();
+        Tap("Back");
+        Engine.Run(1);
+        DeepLinkManager.Instance.Activate("evsavan://open?code=dino");
+        Engine.Run(3);
+        Assert.NotNull(GameObject.Find("ARCamera"));
+        Assert.Single(Debug.logs, "Deeplink");
     }
 
     [Fact]
@@ -184,7 +214,7 @@ public class JobTests : IDisposable
         Assert.NotNull(trex.Find("trex-booth").GetComponent<PrefabPhotobooth>());
         Assert.NotNull(trex.Find("trex-skull").Find("Skull(Clone)"));
         var ammonite = Assets("ammonite");
-        Assert.Equal(new[] { "ammonite-info", "BundlePrefab(Clone)", "ammonite-cast", "ammonite-hologram" }, ammonite.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(new[] { "ammonite-info", "ammonite-cast", "ammonite-hologram" }, ammonite.Cast<Transform>().Select(t => t.name));
         Assert.NotNull(ammonite.Find("ammonite-cast").Find("Notice"));
         Assert.NotNull(ammonite.Find("ammonite-hologram").Find("Notice"));
 

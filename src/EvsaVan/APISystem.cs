@@ -74,11 +74,10 @@ namespace EvsaVan
             if (data == null)
             {
                 Debug.Log("Load Remote Bundles");
+                return new List<Bundle>();
             }
 
             var bundleList = new BundleList();
-            // If the resource is missing, data is null here and this line throws a
-            // NullReferenceException. The log line above does not stop that.
             JsonUtility.FromJsonOverwrite(data.text, bundleList);
             return bundleList.bundles;
         }

@@ -61,8 +61,8 @@ namespace EvsaVan
                                 try
                                 {
                                     // The wrapper prefab is created first. If the custom prefab
-                                    // then fails to load, this wrapper is left in place and the
-                                    // MissingPrefab goes next to it.
+                                    // then fails to load, the MissingPrefab takes the wrapper's
+                                    // place.
                                     prefab = Instantiate(Resources.Load("EvsaVan/Prefabs/BundlePrefab") as GameObject, tempIGO.transform);
 
                                     // this is a custom prefab
@@ -71,6 +71,7 @@ namespace EvsaVan
                                 catch (Exception)
                                 {
                                     // missing prefab from bundle, Display GUI showing missing prefab
+                                    Destroy(prefab);
                                     prefab = Instantiate(Resources.Load("EvsaVan/Prefabs/MissingPrefab") as GameObject, tempIGO.transform);
                                     Debug.Log("missing custom prefab: " + asset.meta.prefab);
                                 }
@@ -195,6 +196,11 @@ namespace EvsaVan
             VuforiaARController.Instance.UnregisterVuforiaStartedCallback(LoadVuforiaDatabase);
         }
 
+        public void OnDestroy()
+        {
+            UnloadDatabase();
+        }
+
         // Check to see if these bundles needs to be overidden
         public bool CheckForOverrideDatabase(string bundleCode)
         {
@@ -224,11 +230,14 @@ namespace EvsaVan
             if (datFile == null)
             {
                 Debug.Log("Missing Dat File");
+                return;
             }
-            // When the .dat asset is missing, only a log line is written and then this line throws
-            // on datFile.bytes.
             File.WriteAllBytes(dataDirectory + "dataset.dat", datFile.bytes);
             var xmlFile = activeBundle.BundleResource.LoadAsset(activeBundle.code.ToLower() + ".xml.bytes") as TextAsset;
+            if (xmlFile == null)
+            {
+                return;
+            }
             File.WriteAllBytes(dataDirectory + "dataset.xml", xmlFile.bytes);
 
         }

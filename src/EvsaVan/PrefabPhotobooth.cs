@@ -62,6 +62,8 @@ namespace EvsaVan
         void OnDisable()
         {
             CaptureAndSaveEventListener.onScreenShotInvoker -= OnScreenShot;
+            // disabling stops the capture and flash, so a photo can be taken again
+            captureActive = false;
         }
 
         public void PopulatePrefab()
@@ -75,8 +77,8 @@ namespace EvsaVan
             // this is to stop the user taking two photos at the same time
             if (captureActive == false)
             {
-                // Stays true until Flash finishes, so taps during the capture and flash do
-                // nothing.
+                // Stays true until Flash finishes or the booth is disabled, so taps during the
+                // capture and flash do nothing.
                 captureActive = true;
                 // The camera image is paused so the shot matches what is on screen.
                 Vuforia.VuforiaRenderer.Instance.Pause(true);

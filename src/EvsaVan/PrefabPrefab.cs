@@ -24,9 +24,8 @@ namespace EvsaVan
             if (gameSystem.activeBundle.BundleResource.Contains(asset.meta.prefab))
             {
                 GameObject prefab = gameSystem.activeBundle.BundleResource.LoadAsset<GameObject>(asset.meta.prefab);
-                // LoadAsset returns the asset itself, not an instance in the scene. Here its
-                // transform is parented directly and nothing is created with Instantiate.
-                prefab.transform.parent = this.transform;
+                // LoadAsset returns the asset itself, so an instance of it is placed under this one.
+                Instantiate(prefab, this.transform);
 
             }
 
