@@ -58,19 +58,19 @@ public class UIExperienceList : MonoBehaviour
     public void AddExperience(Experience experience)
     {
         GameObject spawned = Instantiate(experienceUIItem, transform);
-        var exp = spawned.GetComponent<UIExperienceListItem>();
+        var experienceItem = spawned.GetComponent<UIExperienceListItem>();
 
-        exp.title = experience.title;
-        exp.description = experience.description;
+        experienceItem.title = experience.title;
+        experienceItem.description = experience.description;
 
         // Images come from the loaded package; a missing asset or one of another type leaves the
         // image null.
         if (experience.image != string.Empty)
-            exp.image = GameSystem.instance.activeBundle.BundleResource.LoadAsset(experience.image) as Texture2D;
+            experienceItem.image = GameSystem.instance.activeBundle.BundleResource.LoadAsset(experience.image) as Texture2D;
 
         // Falls back to the default image in Resources when the bundle supplies none.
-        if (exp.image == null)
-            exp.image = Resources.Load<Texture2D>("EvsaVan/UI/defaultExperinceImage");
+        if (experienceItem.image == null)
+            experienceItem.image = Resources.Load<Texture2D>("EvsaVan/UI/defaultExperinceImage");
     }
 
 }

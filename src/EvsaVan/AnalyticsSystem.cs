@@ -17,7 +17,7 @@ namespace EvsaVan
             gameSystem = _gameSystem;
         }
 
-        public void LogEvent(string logDesription, string logAction = "Manual Call")
+        public void LogEvent(string logDescription, string logAction = "Manual Call")
         {
             // Each event carries the app, user and device guids, so gameSystem.app, user and
             // device must all be set before the first call.
@@ -26,7 +26,7 @@ namespace EvsaVan
                 gameSystem.user.guid,
                 gameSystem.device.guid,
                 logAction,
-                logDesription
+                logDescription
             );
 
             // add to queue

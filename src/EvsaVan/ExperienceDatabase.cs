@@ -33,7 +33,7 @@ namespace EvsaVan
         // ==================================
         public void LoadBundleExperiences()
         {
-            GameObject tempIGO;
+            GameObject assetContainer;
             var bundle = GameSystem.instance.activeBundle;
             var bundleResource = bundle.BundleResource;
 
@@ -49,8 +49,8 @@ namespace EvsaVan
                         // Each container is named by the experience guid. LoadVuforiaDatabase
                         // later uses GameObject.Find with the trackable name, so the two must
                         // match.
-                        tempIGO = new GameObject(exp.guid);
-                        tempIGO.transform.parent = experienceContainer.transform;
+                        assetContainer = new GameObject(exp.guid);
+                        assetContainer.transform.parent = experienceContainer.transform;
 
                         GameObject prefab = null;
                         foreach (var asset in exp.assets)
@@ -63,7 +63,7 @@ namespace EvsaVan
                                     // The wrapper prefab is created first. If the custom prefab
                                     // then fails to load, the MissingPrefab takes the wrapper's
                                     // place.
-                                    prefab = Instantiate(Resources.Load("EvsaVan/Prefabs/BundlePrefab") as GameObject, tempIGO.transform);
+                                    prefab = Instantiate(Resources.Load("EvsaVan/Prefabs/BundlePrefab") as GameObject, assetContainer.transform);
 
                                     // this is a custom prefab
                                     Instantiate(bundle.BundleResource.LoadAsset<GameObject>(asset.meta.prefab), prefab.transform);
@@ -72,7 +72,7 @@ namespace EvsaVan
                                 {
                                     // missing prefab from bundle, Display GUI showing missing prefab
                                     Destroy(prefab);
-                                    prefab = Instantiate(Resources.Load("EvsaVan/Prefabs/MissingPrefab") as GameObject, tempIGO.transform);
+                                    prefab = Instantiate(Resources.Load("EvsaVan/Prefabs/MissingPrefab") as GameObject, assetContainer.transform);
                                     Debug.Log("missing custom prefab: " + asset.meta.prefab);
                                 }
                                 // Every prefab in use must have a Prefab component, or this line
@@ -86,11 +86,11 @@ namespace EvsaVan
                                     // Resources.Load returns null for a missing path, and
                                     // Instantiate(null) throws ArgumentException. That is what
                                     // sends control to the MissingPrefab branch.
-                                    prefab = Instantiate(Resources.Load("EvsaVan/Prefabs/" + assetType) as GameObject, tempIGO.transform);
+                                    prefab = Instantiate(Resources.Load("EvsaVan/Prefabs/" + assetType) as GameObject, assetContainer.transform);
                                 }
                                 catch (Exception)
                                 {
-                                    prefab = Instantiate(Resources.Load("EvsaVan/Prefabs/MissingPrefab") as GameObject, tempIGO.transform);
+                                    prefab = Instantiate(Resources.Load("EvsaVan/Prefabs/MissingPrefab") as GameObject, assetContainer.transform);
                                     Debug.Log("missing default prefab: " + assetType);
                                 }
                                 prefab.GetComponent<Prefab>().SetAsset(asset);
@@ -149,9 +149,9 @@ namespace EvsaVan
 
                 foreach (TrackableBehaviour tb in tbehaviours)
                 {
-                    var tempGo = GameObject.Find(tb.TrackableName); //find the prefab container
+                    var assetContainer = GameObject.Find(tb.TrackableName); //find the asset container
 
-                    if (tempGo != null)
+                    if (assetContainer != null)
                     {
                         // "New Game Object" is the name of a trackable created by loading the
                         // dataset at run time. These get the event components and the "_AR" suffix
@@ -167,13 +167,13 @@ namespace EvsaVan
 
                         // Moves the experience container under the target and hides it until
                         // tracking is found.
-                        tempGo.transform.parent = tb.gameObject.transform;
-                        tempGo.name = "assets";
-                        tempGo.gameObject.SetActive(false);
+                        assetContainer.transform.parent = tb.gameObject.transform;
+                        assetContainer.name = "assets";
+                        assetContainer.gameObject.SetActive(false);
 
                         // Every matched trackable must carry ARTargetEvents, either added above or
                         // already present, or this line throws.
-                        tb.gameObject.GetComponent<ARTargetEvents>().arTarget = tempGo.gameObject;
+                        tb.gameObject.GetComponent<ARTargetEvents>().arTarget = assetContainer.gameObject;
 
                     }
                     else

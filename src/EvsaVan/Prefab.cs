@@ -14,7 +14,7 @@ namespace EvsaVan
         [Header("OnAssetLoad")]
         public UnityEvent OnAssetLoad;
 
-        private VuforiaCameraControl vuforiaControler;
+        private VuforiaCameraControl vuforiaController;
         public void Start()
         {
             init();
@@ -32,7 +32,7 @@ namespace EvsaVan
         public void init()
         {
             Debug.Log("loading");
-            vuforiaControler = GameObject.Find("ARCamera").GetComponent<VuforiaCameraControl>();
+            vuforiaController = GameObject.Find("ARCamera").GetComponent<VuforiaCameraControl>();
             loaded = true;
         }
         public void SetAsset(Asset _asset)
@@ -58,7 +58,7 @@ namespace EvsaVan
             // Since init sets loaded to true, this pause check always passes once init has run.
             if (loaded == true)
             {
-                vuforiaControler.VuforiaPause(false);
+                vuforiaController.VuforiaPause(false);
             }
             loaded = true;
         }
@@ -69,13 +69,13 @@ namespace EvsaVan
             {
                 if (loaded == true)
                 {
-                    vuforiaControler.VuforiaPause(true);
+                    vuforiaController.VuforiaPause(true);
                 }
             }
             else
             {
                 // A prefab without takeover leaves Vuforia running and only hides the tracking UI.
-                vuforiaControler.HideTrackingUI(true);
+                vuforiaController.HideTrackingUI(true);
             }
         }
 
