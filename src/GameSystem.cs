@@ -71,9 +71,6 @@ public class GameSystem : MonoBehaviour
 
     private void LoadDeeplink( LinkActivation linkActivation )
     {
-        string Uri = linkActivation.Uri;
-        string RawQueryString = linkActivation.RawQueryString;
-
         Debug.Log("Deeplink");
 
         try
@@ -187,7 +184,7 @@ public class GameSystem : MonoBehaviour
         loadingOverlay.isShown = true;
         loadingOverlay.message = "Loading Exhibit " + code.ToUpper();
 
-        if (activeBundle == null || activeBundle.guid != code) // changing the active bundle to a different second
+        if (activeBundle == null || activeBundle.guid != code) // changing the active bundle to a different one
         {
             // Unloading with true also destroys objects loaded from the previous package, so
             // nothing from the old bundle outlives the switch.
@@ -204,9 +201,8 @@ public class GameSystem : MonoBehaviour
                     // when the next scene reads it.
                     activeBundle.experiences = apiSystem.GetExperiences(code);
                     Log("Assigning Local Bundle");
-                    var format = ".and";
                     // For code "abc" this gives streamingAssetsPath + "/Bundles/abc.and".
-                    string bundleFile = (Application.streamingAssetsPath + "/Bundles/" + code + format);
+                    string bundleFile = Application.streamingAssetsPath + "/Bundles/" + code + ".and";
 
                     StartCoroutine(LoadBundleFile(bundleFile, code));
                 }

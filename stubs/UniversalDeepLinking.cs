@@ -10,16 +10,13 @@ namespace ImaginationOverflow.UniversalDeepLinking
 
     public class LinkActivation
     {
-        public string Uri;
-        public string RawQueryString;
         public Dictionary<string, string> QueryString = new Dictionary<string, string>();
 
         public LinkActivation(string uri)
         {
-            Uri = uri;
             var query = uri.IndexOf('?');
-            RawQueryString = query < 0 ? "" : uri.Substring(query + 1);
-            foreach (var pair in RawQueryString.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            var rawQueryString = query < 0 ? "" : uri.Substring(query + 1);
+            foreach (var pair in rawQueryString.Split('&', StringSplitOptions.RemoveEmptyEntries))
             {
                 var parts = pair.Split('=', 2);
                 QueryString[WebUtility.UrlDecode(parts[0])] = parts.Length > 1 ? WebUtility.UrlDecode(parts[1]) : "";

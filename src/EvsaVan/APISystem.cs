@@ -29,9 +29,7 @@ namespace EvsaVan
                 {"username", _user.username},
             };
 
-            AuthToken token = null;
-
-            return token;
+            return null;
 
         }
 
@@ -39,9 +37,7 @@ namespace EvsaVan
         public AuthToken Register(User _user)
         {
 
-            AuthToken token = null;
-
-            return token;
+            return null;
 
         }
 
@@ -61,8 +57,7 @@ namespace EvsaVan
                 {"name", _device.name}
             };
 
-            Viewer viewer = null;
-            return viewer;
+            return null;
         }
 
         public List<Bundle> GetBundles()

@@ -33,9 +33,7 @@ namespace EvsaVan
         // ==================================
         public void LoadBundleExperiences()
         {
-            GameObject assetContainer;
             var bundle = GameSystem.instance.activeBundle;
-            var bundleResource = bundle.BundleResource;
 
             // Throws if experiences is null. An empty list adds nothing.
             if (bundle.experiences.Count > 0)
@@ -49,7 +47,7 @@ namespace EvsaVan
                         // Each container is named by the experience guid. LoadVuforiaDatabase
                         // later uses GameObject.Find with the trackable name, so the two must
                         // match.
-                        assetContainer = new GameObject(exp.guid);
+                        GameObject assetContainer = new GameObject(exp.guid);
                         assetContainer.transform.parent = experienceContainer.transform;
 
                         GameObject prefab = null;

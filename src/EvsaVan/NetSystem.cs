@@ -23,7 +23,7 @@ namespace EvsaVan
             foreach (KeyValuePair<string, string> entry in formData)
             {
                 // A null value in the dictionary would throw on ToString.
-                data.AddField(entry.Key.ToString(), entry.Value.ToString());
+                data.AddField(entry.Key, entry.Value.ToString());
             }
 
             // Returns right away. The result is only logged when the coroutine finishes.

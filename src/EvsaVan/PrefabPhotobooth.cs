@@ -127,7 +127,7 @@ namespace EvsaVan
             }
             StartCoroutine(Flash());
             // Waits one second so OnScreenShot can deliver the texture before it is saved.
-            yield return new WaitForSeconds(1); ;
+            yield return new WaitForSeconds(1);
 
             //============================================
             //Save The image, permanent storage
